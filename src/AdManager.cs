@@ -96,7 +96,10 @@ public class AdManager : MonoBehaviour
 		obj.resultCallback = AdCallbackhandler;
 		// When no ad is ready nothing is shown and the callback never fires.
 		if (Advertisement.IsReady(zone))
+		{
 			Advertisement.Show(zone, obj);
+			StartCoroutine(WaitForAd());
+		}
 	}
 	void AdCallbackhandler(ShowResult result)
 	{
