@@ -64,21 +64,21 @@ namespace UnityEngine
 		internal Vector2 center => transform.TransformPoint(offset);
 		/// <summary>The nearest point of the outline to p, in world space.</summary>
 		internal abstract Vector2 closest(Vector2 p, out bool inside);
-		internal abstract Vector2 extent { get; }
 		internal float distance(Vector2 p)
 		{
 			Vector2 c = closest(p, out bool inside);
 			return inside ? 0 : (p - c).magnitude;
 		}
 
-		public virtual Bounds bounds => new Bounds { min = center - extent, max = center + extent };
+		public abstract Bounds bounds { get; }
+		protected Bounds around(Vector2 half) => new Bounds { min = center - half, max = center + half };
 	}
 
 	public class CircleCollider2D : Collider2D
 	{
 		public float radius = 0.5f;
 
-		internal override Vector2 extent => new Vector2(radius, radius);
+		public override Bounds bounds => around(new Vector2(radius, radius));
 		internal override Vector2 closest(Vector2 p, out bool inside)
 		{
 			Vector2 d = p - center;
@@ -109,10 +109,10 @@ namespace UnityEngine
 	{
 		public Vector2 size = new Vector2(1, 1);
 
-		internal override Vector2 extent => size / 2;
+		public override Bounds bounds => around(size / 2);
 		internal override Vector2 closest(Vector2 p, out bool inside)
 		{
-			Vector2 q = p - center, h = extent;
+			Vector2 q = p - center, h = size / 2;
 			inside = Math.Abs(q.x) <= h.x && Math.Abs(q.y) <= h.y;
 			if (!inside)
 				return center + new Vector2(Math.Clamp(q.x, -h.x, h.x), Math.Clamp(q.y, -h.y, h.y));
@@ -130,7 +130,6 @@ namespace UnityEngine
 		public void SetPath(int index, Vector2[] points) => path = (Vector2[])points.Clone();
 
 		Vector2[] world => path.Select(p => center + p).ToArray();
-		internal override Vector2 extent => throw new NotSupportedException();
 		public override Bounds bounds
 		{
 			get

@@ -188,7 +188,8 @@ public class AdTests
 
 	DemoScene start(string stored)
 	{
-		PlayerPrefs.path = Path.GetTempFileName();
+		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "adtests-prefs.txt");
+		File.Delete(PlayerPrefs.path);
 		if (stored != null)
 			PlayerPrefs.SetString("adsunity", stored);
 		scene = new DemoScene();
