@@ -53,13 +53,12 @@ public static class Program
 			case "left down": drive.OnLeftDown(data); break;
 			case "left up": drive.OnLeftUp(data); break;
 			case "frames":
-				for (int i = int.Parse(w[1]); i > 0; i--)
+				for (int i = int.Parse(w[1]); i > 1; i--)
 				{
 					EngineLoop.step();
 					report();
 				}
-				Console.WriteLine($"force {scene.car.force}, car at {scene.car.transform.position}");
-				return;
+				break;
 			case "ad":
 				scene.ads.ShowAd(scene.paid);
 				Console.WriteLine($"ad showing {Advertisement.isShowing}, timeScale {Time.timeScale}");
