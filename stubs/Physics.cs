@@ -162,7 +162,7 @@ namespace UnityEngine
 	{
 		static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
-		internal static List<Collider2D> colliders() => GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>()).ToList();
+		internal static List<Collider2D> colliders() => GameObject.active<Collider2D>().ToList();
 
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) => colliders().Where(c => c.distance(point) < radius).ToArray();
 		public static Collider2D[] OverlapPointAll(Vector2 point) => colliders().Where(c => c.distance(point) <= 0).ToArray();
@@ -215,7 +215,7 @@ namespace UnityEngine
 		internal static void simulate(float dt)
 		{
 			List<Collider2D> all = colliders();
-			GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList().ForEach(b => b.integrate(dt));
+			GameObject.active<Rigidbody2D>().ToList().ForEach(b => b.integrate(dt));
 			HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
