@@ -47,7 +47,7 @@ public class AdManager : MonoBehaviour
 	void Awake()
 	{
 		// A later copy destroys itself, so only the first instance survives scene loads.
-		if (mInstance)
+		if (mInstance && mInstance != this)
 		{
 			Destroy(gameObject);
 		}
@@ -61,12 +61,12 @@ public class AdManager : MonoBehaviour
 				numbercalladsunity = 0;
 				// Day text is year, month and day joined without separators, then ':' and the
 				// count.
-				string timecall = System.DateTime.Now.Year + string.Empty + System.DateTime.Now.Month + string.Empty + System.DateTime.Now.Day + ":" + 0;
+				string timecall = System.DateTime.Now.Year + string.Empty + System.DateTime.Now.Month.ToString("00") + System.DateTime.Now.Day.ToString("00") + ":" + 0;
 				PlayerPrefs.SetString("adsunity", timecall);
 			}
 			else
 			{
-				string d = System.DateTime.Now.Year + string.Empty + System.DateTime.Now.Month + string.Empty + System.DateTime.Now.Day;
+				string d = System.DateTime.Now.Year + string.Empty + System.DateTime.Now.Month.ToString("00") + System.DateTime.Now.Day.ToString("00");
 				// A matching day keeps the saved count, and any other day starts again from 0.
 				if (d.Equals(strCalladunity.Split(':')[0]))
 				{
@@ -75,7 +75,7 @@ public class AdManager : MonoBehaviour
 				else
 				{
 					numbercalladsunity = 0;
-					string ctimecall = System.DateTime.Now.Year + string.Empty + System.DateTime.Now.Month + string.Empty + System.DateTime.Now.Day + ":" + 0;
+					string ctimecall = System.DateTime.Now.Year + string.Empty + System.DateTime.Now.Month.ToString("00") + System.DateTime.Now.Day.ToString("00") + ":" + 0;
 					PlayerPrefs.SetString("adsunity", ctimecall);
 				}
 			}
@@ -109,7 +109,7 @@ public class AdManager : MonoBehaviour
 			case ShowResult.Finished:
 				Debug.Log("Unity Ads Finished");
 				numbercalladsunity++;
-				string timecall = System.DateTime.Now.Year + string.Empty + System.DateTime.Now.Month + string.Empty + System.DateTime.Now.Day + ":" + numbercalladsunity;
+				string timecall = System.DateTime.Now.Year + string.Empty + System.DateTime.Now.Month.ToString("00") + System.DateTime.Now.Day.ToString("00") + ":" + numbercalladsunity;
 				PlayerPrefs.SetString("adsunity", timecall);
 				// Example: the fifth finished view today brings the count to 5, so it pays 50
 				// instead of 100.
@@ -122,7 +122,7 @@ public class AdManager : MonoBehaviour
 				break;
 			case ShowResult.Skipped:
 				numbercalladsunity++;
-				string sstrnumbercalladsunity = System.DateTime.Now.Year + string.Empty + System.DateTime.Now.Month + string.Empty + System.DateTime.Now.Day + ":" + numbercalladsunity;
+				string sstrnumbercalladsunity = System.DateTime.Now.Year + string.Empty + System.DateTime.Now.Month.ToString("00") + System.DateTime.Now.Day.ToString("00") + ":" + numbercalladsunity;
 				PlayerPrefs.SetString("adsunity", sstrnumbercalladsunity);
 				int sadpoint = 50;
 				if (FindObjectOfType<AdManager>().numbercalladsunity >= 5)

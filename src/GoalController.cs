@@ -1,8 +1,8 @@
 /*
  * Drives an Animator bool named animCondition that is true while any hunter-tagged object collides
  * with this goal, or while the hunter last seen in its trigger reports Satisfy. Collisions keep a
- * running count, and trigger stay and exit events overwrite a flag. The bool is set only when the
- * combined result changes.
+ * running count, trigger stay events overwrite a flag, and a hunter leaving the trigger clears it.
+ * The bool is set only when the combined result changes.
  */
 using UnityEngine;
 
@@ -53,7 +53,11 @@ public class GoalController : MonoBehaviour
 
 	protected void OnTriggerExit2D(Collider2D other)
 	{
-		_OnTriggerStay2D(other);
+		if (UniversalFunc.isExist(other.transform.tag, hunterTags))
+		{
+			inTrigger = false;
+			updateAnimation();
+		}
 	}
 
 	private void _OnTriggerStay2D(Collider2D other)

@@ -120,6 +120,26 @@ public class CharacterTests
 	}
 
 	[Fact]
+	public void goalClearsWhenSatisfiedHunterLeavesItsTrigger()
+	{
+		GameObject canvas = scene.level.transform.parent.gameObject;
+		GameObject gate = DemoScene.box("Gate", "Goal", canvas, 100, 0, 20, 40);
+		gate.GetComponent<BoxCollider2D>().isTrigger = true;
+		Animator gateAnim = gate.AddComponent<Animator>();
+		GoalController gateGoal = gate.AddComponent<GoalController>();
+		(gateGoal.animCondition, gateGoal.hunterTags) = ("goaled", new[] { "Hunter" });
+		GameObject runnerObject = DemoScene.box("Runner", "Hunter", canvas, 60, 0, 20, 20);
+		runnerObject.AddComponent<Rigidbody2D>().velocity = new Vector2(500, 0);
+		HunterController runner = runnerObject.AddComponent<HunterController>();
+		(runner.triggerInside, runner.goalTags) = (false, new[] { "Goal" });
+		frames(4);
+		Assert.True(gateAnim.GetBool("goaled"));
+		frames(8);
+		Assert.Equal(CharacterInterface.CharacterStatus.Normal, runner.collisionStatus);
+		Assert.False(gateAnim.GetBool("goaled"));
+	}
+
+	[Fact]
 	public void idleHasHysteresisAndHoldsWinBack()
 	{
 		Rigidbody2D body = scene.hunter.GetComponent<Rigidbody2D>();
@@ -182,7 +202,7 @@ public class DriveTests
 
 public class AdTests
 {
-	static string today = DateTime.Now.Year + "" + DateTime.Now.Month + DateTime.Now.Day;
+	static string today = DateTime.Now.ToString("yyyyMMdd");
 	DemoScene scene;
 	int paid = -1;
 
@@ -250,9 +270,14 @@ public class AdTests
 	}
 
 	[Fact]
-	public void secondManagerDestroysItself()
+	public void managerReadBeforeItsAwakeStaysAndASecondDestroysItself()
 	{
 		start(null);
+		EngineLoop.reset();
+		scene.ads = DemoScene.make("AdManager", null, 0, 0).AddComponent<AdManager>();
+		Assert.Same(scene.ads, AdManager.Instance);
+		EngineLoop.step();
+		Assert.True(scene.ads != null);
 		AdManager second = DemoScene.make("Second", null, 0, 0).AddComponent<AdManager>();
 		EngineLoop.step();
 		Assert.True(second == null);
