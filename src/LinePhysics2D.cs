@@ -164,8 +164,8 @@ public class LinePhysics2D : MonoBehaviour
         drawingLine = Instantiate(linePrefab.transform, transform).GetComponent<UILine>();
 
         // Both caps have half the width as their radius; only the end cap moves afterwards.
-        CircleCollider2D startCap = (CircleCollider2D)drawingLine.gameObject.AddComponent<CircleCollider2D>();
-        endCap = (CircleCollider2D)drawingLine.gameObject.AddComponent<CircleCollider2D>();
+        CircleCollider2D startCap = drawingLine.gameObject.AddComponent<CircleCollider2D>();
+        endCap = drawingLine.gameObject.AddComponent<CircleCollider2D>();
 
         startCap.radius = drawingLine.widthMultiplier / 2;
         startCap.offset = positions[0];
@@ -207,20 +207,19 @@ public class LinePhysics2D : MonoBehaviour
         bool result = false;
         if (hit.transform == null)
         {
-            Vector2 lastPosition = position;
             // Example: end (0,0) and cursor (3,0) gives 3 < 5, so no point is added and the line
             // sleeps.
-            if ((lastPosition - endCap.offset).magnitude >= (boVien ? 5 : 0.1f))
+            if ((position - endCap.offset).magnitude >= (boVien ? 5 : 0.1f))
             {
                 drawingLine.numPositions += 1;
-                drawingLine.SetPosition(drawingLine.numPositions - 1, lastPosition);
+                drawingLine.SetPosition(drawingLine.numPositions - 1, position);
 
                 // With time running, the collider is rebuilt on each new point so the growing line
                 // already collides.
                 if (!stopTime)
                     addPolygonCollider(drawingLine.transform);
 
-                endCap.offset = lastPosition;
+                endCap.offset = position;
                 result = true;
             }
             else if (boVien)
@@ -235,13 +234,13 @@ public class LinePhysics2D : MonoBehaviour
 
             Vector2 beginDraw = transform.TransformPoint(endCap.offset);
             // clampBySurface stops short of the contact by distanceBySurface along the normal.
-            Vector2 lastPosition = transform.InverseTransformPoint(clampBySurface(beginDraw, surfaceEdge, hit.normal, distanceBySurface));
+            Vector2 clampedPosition = transform.InverseTransformPoint(clampBySurface(beginDraw, surfaceEdge, hit.normal, distanceBySurface));
             
-            if ((lastPosition - endCap.offset).magnitude > 0.1f)
+            if ((clampedPosition - endCap.offset).magnitude > 0.1f)
             {
                 drawingLine.numPositions += 1;
-                drawingLine.SetPosition(drawingLine.numPositions - 1, lastPosition);
-                endCap.offset = lastPosition;
+                drawingLine.SetPosition(drawingLine.numPositions - 1, clampedPosition);
+                endCap.offset = clampedPosition;
 
                 if (!stopTime)
                     addPolygonCollider(drawingLine.transform);
