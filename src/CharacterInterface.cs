@@ -54,7 +54,7 @@ public class CharacterInterface : MonoBehaviour
 		// Searching from the Canvas ancestor limits registration to controllers in this
 		// character's own UI tree.
 		GameStateController gameStateController = UniGOFunc.getParent(transform, typeof(Canvas)).GetComponentInChildren<GameStateController>();
-		if (gameStateController != null && gameStateController != null)
+		if (gameStateController != null)
 		{
 			if (goalTags != null && goalTags.Length != 0)
 				gameStateController.addAsSatisfyCharacter(this);
@@ -64,7 +64,7 @@ public class CharacterInterface : MonoBehaviour
 
 		// Multi Mode Scene
 		Map3_GameStateController multiGameStateController = UniGOFunc.getParent(transform, typeof(Canvas)).GetComponentInChildren<Map3_GameStateController>();
-		if (multiGameStateController && multiGameStateController != null)
+		if (multiGameStateController != null)
 		{
 			if (goalTags != null && goalTags.Length != 0)
 				multiGameStateController.addAsSatisfyCharacter(this);
@@ -170,10 +170,10 @@ public class CharacterInterface : MonoBehaviour
 	protected bool isInside(Transform otherTransform)
 	{
 		// True when either box lies inside the other, each widened by broaden.
-		Line min = collidersBound(transform);
-		Line max = collidersBound(otherTransform);
+		Line ownBound = collidersBound(transform);
+		Line otherBound = collidersBound(otherTransform);
 
-		return isInside(min, max) || isInside(max, min);
+		return isInside(ownBound, otherBound) || isInside(otherBound, ownBound);
 	}
 
 	/// <summary>
@@ -213,14 +213,14 @@ public class CharacterInterface : MonoBehaviour
 	/// Example: broaden 0.1 turns (0,0)-(2,2) into (-0.1,-0.1)-(2.1,2.1), which contains
 	/// (0,0)-(2.05,1).
 	/// </summary>
-	private bool isInside(Line minBound, Line maxBound)
+	private bool isInside(Line innerBound, Line outerBound)
 	{
-		maxBound.p1.x -= broaden;
-		maxBound.p1.y -= broaden;
-		maxBound.p2.x += broaden;
-		maxBound.p2.y += broaden;
+		outerBound.p1.x -= broaden;
+		outerBound.p1.y -= broaden;
+		outerBound.p2.x += broaden;
+		outerBound.p2.y += broaden;
 
-		return minBound.p1.x >= maxBound.p1.x && minBound.p1.y >= maxBound.p1.y && minBound.p2.x < maxBound.p2.x && minBound.p2.y < maxBound.p2.y;
+		return innerBound.p1.x >= outerBound.p1.x && innerBound.p1.y >= outerBound.p1.y && innerBound.p2.x < outerBound.p2.x && innerBound.p2.y < outerBound.p2.y;
 	}
 
 	public bool isIdle()
