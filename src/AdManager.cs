@@ -103,7 +103,6 @@ public class AdManager : MonoBehaviour
 	}
 	void AdCallbackhandler(ShowResult result)
 	{
-		IntEvent adhandle = new IntEvent();
 		switch (result)
 		{
 			case ShowResult.Finished:

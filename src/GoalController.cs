@@ -71,15 +71,14 @@ public class GoalController : MonoBehaviour
 			CharacterInterface character = other.transform.GetComponent<CharacterInterface>();
 			if (character != null)
 			{
-				if (character.collisionStatus == CharacterInterface.CharacterStatus.Satisfy)
-					inTrigger = character.collisionStatus == CharacterInterface.CharacterStatus.Satisfy;
+				inTrigger = character.collisionStatus == CharacterInterface.CharacterStatus.Satisfy;
 			}
 		}
 		else
 			return;
 
 		this.inTrigger = inTrigger;
-		this.updateAnimation();
+		updateAnimation();
 	}
 
 	private void updateAnimation()
